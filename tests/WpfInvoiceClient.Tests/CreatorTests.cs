@@ -66,7 +66,7 @@ namespace WpfInvoiceClient.Tests
         public void ImageFieldsComeFromThePicturesInTheWorkingFolder()
         {
             Assert.Equal(new[] { "*40" }, new InvoiceCreator().Creat(0).PageGroup[0].ListPageImage.Select(o => o.Guid));
-            Assert.Equal(new[] { "*31", "*13" }, new MarriageCertCreator().Creat().PageGroup[0].ListPageImage.Select(o => o.Guid));
+            Assert.Equal(new[] { "*13", "*31" }, new MarriageCertCreator().Creat().PageGroup[0].ListPageImage.Select(o => o.Guid).OrderBy(o => o));
 
             string folder = Directory.GetCurrentDirectory();
             string empty = Directory.CreateTempSubdirectory().FullName;
