@@ -230,9 +230,8 @@ namespace WpfInvoiceClient
       {
         string fileName = string.Empty;
         Interlocked.Increment(ref _ofdFileCount);
-        Interlocked.Increment(ref _ofdFileIndex);
         // The index keeps file names distinct when several files finish within the same second.
-        int curIndex = this._ofdFileIndex;
+        int curIndex = Interlocked.Increment(ref _ofdFileIndex);
         fileName = string.Format(@".\ofd\{0}_{1}.ofd", DateTime.Now.ToString("yyyyMMddHHmmss"), curIndex);
         if (this._isShowLog)
         {
