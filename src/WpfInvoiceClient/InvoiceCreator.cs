@@ -75,8 +75,8 @@ namespace WpfInvoiceClient
                     }
                     // The first argument is the number of list pages only, which is what the list
                     // page prints as its total page count.
-                    firstPage = CreateGoodInfoPage(totalPageCount - 1, i, goodInfoStart, goodInfoCountForThisPage, isLastPage);
-                    inputParam.PageGroup.Add(firstPage);
+                    WebClientPage goodInfoPage = CreateGoodInfoPage(totalPageCount - 1, i, goodInfoStart, goodInfoCountForThisPage, isLastPage);
+                    inputParam.PageGroup.Add(goodInfoPage);
                 }
             }
 
